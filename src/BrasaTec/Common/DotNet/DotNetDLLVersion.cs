@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.Reflection;
+using BrasaTec.Common.Extension;
 
 namespace BrasaTec.Common.DotNet
 {

@@ -3,13 +3,13 @@ using System.Threading;
 
 namespace BrasaTec.Common.Extension
 {
-    public class IoUtilExtensions
+    public static class IoUtilExtensions
     {
         /// <summary>
         /// Uses the first free name from .bak1 to .bak98. If all of them exist, the copy onto
         /// .bak98 fails and the method returns false.
         /// </summary>
-        public static bool CreateBackup(string path)
+        public static bool CreateBackup(this string path)
         {
             var fullName = Path.GetFullPath(path);
             var newName = fullName;
@@ -37,7 +37,7 @@ namespace BrasaTec.Common.Extension
             return false;
         }
 
-        public static bool CheckExistsFile(string path)
+        public static bool CheckExistsFile(this string path)
         {
             if (string.IsNullOrEmpty(path)) return false;
             try { return File.Exists(path); } catch { }

@@ -1,5 +1,6 @@
 namespace BrasaTec.Common.FileIO
 {
+    using System.Collections.Generic;
     using System.Diagnostics;
 
     internal static class Extensions
@@ -19,6 +20,18 @@ namespace BrasaTec.Common.FileIO
             IoUtil.GetChildPath(directoryPath, filename);
 
         public static string NormalizePath(this string path) => IoUtil.NormalizePath(path);
+
+        public static string? GetParentDirectory(this string? path) => IoUtil.GetParentDirectory(path);
+
+        public static bool CheckExistsDirectory(this string? path) => IoUtil.CheckExistsDirectory(path);
+
+        public static bool CreateDirectory(this string path) => IoUtil.CreateDirectory(path);
+
+        public static bool CreateFile(this string path) => IoUtil.CreateFile(path);
+
+        public static string? FileContentsAsString(this string path, bool utf8 = false) => IoUtil.FileContentsAsString(path, utf8);
+
+        public static IEnumerable<string>? FileContentsAsStrings(this string path, bool utf8 = false) => IoUtil.FileContentsAsStrings(path, utf8);
 
         /// <summary>
         /// The argument order is swapped on the way to IoUtil, which takes the file path first.

@@ -8,6 +8,8 @@ namespace System.Runtime.CompilerServices
 	[AttributeUsage(AttributeTargets.Class | AttributeTargets.Property | AttributeTargets.Field | AttributeTargets.Event | AttributeTargets.Parameter | AttributeTargets.ReturnValue | AttributeTargets.GenericParameter, AllowMultiple = false, Inherited = false)]
 	internal sealed partial class NullableAttribute : Attribute
 	{
+		public readonly byte[] NullableFlags;
+
 		public NullableAttribute(byte[] flags)
 		{
 			// The array is stored as given, not copied.

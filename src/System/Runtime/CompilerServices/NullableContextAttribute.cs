@@ -8,6 +8,8 @@ namespace System.Runtime.CompilerServices
 	[AttributeUsage(AttributeTargets.Class | AttributeTargets.Struct | AttributeTargets.Method | AttributeTargets.Interface | AttributeTargets.Delegate, AllowMultiple = false, Inherited = false)]
 	internal sealed partial class NullableContextAttribute : Attribute
 	{
+		public readonly byte Flag;
+
 		public NullableContextAttribute(byte flag)
 		{
 			// Stores the one flag that applies to members without their own nullable attribute.

@@ -8,6 +8,8 @@ namespace System.Runtime.CompilerServices
 	[AttributeUsage(AttributeTargets.Module, AllowMultiple = false, Inherited = false)]
 	internal sealed partial class RefSafetyRulesAttribute : Attribute
 	{
+		public readonly int Version;
+
 		public RefSafetyRulesAttribute(int version)
 		{
 			// The version number is stored as passed, with no range check.
