@@ -65,11 +65,11 @@ namespace BrasaTec
                 string brasatec = "";
                 // Both tests run on purpose; if a path somehow matched both, the x64 test comes
                 // second and wins.
-                if ( path.EndsWithI("i686-msoft-win32-ansi\\download\\bin\\" + fileName) )
+                if ( path.Replace('/', '\\').EndsWithI("i686-msoft-win32-ansi\\download\\bin\\" + fileName) )
                 {
                     brasatec = I686;
                 }
-                if ( path.EndsWithI("x64-msoft-win64-ansi\\download\\bin\\" + fileName) )
+                if ( path.Replace('/', '\\').EndsWithI("x64-msoft-win64-ansi\\download\\bin\\" + fileName) )
                 {
                     brasatec = X64;
                 }
