@@ -6,6 +6,7 @@
  * match ignoring case. Each call holds a lock on the file while it reads and rewrites it.
  */
 #include <fcntl.h>
+#include <iconv.h>
 #include <stdint.h>
 #include <stdio.h>
 #include <stdlib.h>
@@ -16,46 +17,34 @@
 
 typedef uint16_t wchar16;
 
+/* Converts len bytes of in between two encodings into out, at most cap bytes; iconv stops
+ * before a character that does not fit. Gives the bytes written. */
+static size_t convert(const char *to, const char *from, const void *in, size_t len, void *out, size_t cap)
+{
+    iconv_t cd = iconv_open(to, from);
+    char *i = (char *)in, *o = out;
+    size_t left = cap;
+    iconv(cd, &i, &len, &o, &left);
+    iconv_close(cd);
+    return cap - left;
+}
+
 /* UTF-16 to a new UTF-8 string; NULL stays NULL. */
 static char *to_utf8(const wchar16 *s)
 {
     if (!s) return NULL;
     size_t n = 0;
     while (s[n]) n++;
-    char *out = malloc(n * 3 + 1), *o = out;
-    for (size_t i = 0; i < n; i++) {
-        uint32_t c = s[i];
-        if (c >= 0xD800 && c < 0xDC00 && s[i + 1] >= 0xDC00 && s[i + 1] < 0xE000)
-            c = 0x10000 + ((c - 0xD800) << 10) + (s[++i] - 0xDC00);
-        if (c < 0x80) *o++ = c;
-        else if (c < 0x800) { *o++ = 0xC0 | c >> 6; *o++ = 0x80 | (c & 0x3F); }
-        else if (c < 0x10000) { *o++ = 0xE0 | c >> 12; *o++ = 0x80 | (c >> 6 & 0x3F); *o++ = 0x80 | (c & 0x3F); }
-        else { *o++ = 0xF0 | c >> 18; *o++ = 0x80 | (c >> 12 & 0x3F); *o++ = 0x80 | (c >> 6 & 0x3F); *o++ = 0x80 | (c & 0x3F); }
-    }
-    *o = 0;
+    char *out = malloc(n * 3 + 1);
+    out[convert("UTF-8", "UTF-16LE", s, n * 2, out, n * 3)] = 0;
     return out;
 }
 
 /* UTF-8 of length len into buf, at most size-1 UTF-16 units and a NUL; gives the units copied. */
 static uint32_t from_utf8(const char *s, size_t len, wchar16 *buf, uint32_t size)
 {
-    const unsigned char *p = (const unsigned char *)s, *end = p + len;
-    uint32_t n = 0;
     if (size == 0) return 0;
-    while (p < end) {
-        uint32_t c = *p++;
-        int more = c >= 0xF0 ? 3 : c >= 0xE0 ? 2 : c >= 0xC0 ? 1 : 0;
-        if (more) c &= 0x3F >> more;
-        while (more-- > 0 && p < end) c = c << 6 | (*p++ & 0x3F);
-        if (c >= 0x10000) {
-            if (n + 2 > size - 1) break;
-            buf[n++] = 0xD800 + ((c - 0x10000) >> 10);
-            buf[n++] = 0xDC00 + ((c - 0x10000) & 0x3FF);
-        } else {
-            if (n + 1 > size - 1) break;
-            buf[n++] = c;
-        }
-    }
+    uint32_t n = convert("UTF-16LE", "UTF-8", s, len, buf, (size_t)(size - 1) * 2) / 2;
     buf[n] = 0;
     return n;
 }
