@@ -24,6 +24,8 @@ namespace BrasaTecDotNetCheck.Tests
             var keys = (DotNet45ReleaseKeys[])Enum.GetValues(typeof(DotNet45ReleaseKeys));
             foreach (var key in keys)
             {
+                SetRelease((int)key - 1);
+                Assert.False(Has(key.ToString().Substring(10)));
                 SetRelease((int)key);
                 foreach (var other in keys)
                 {
@@ -31,6 +33,9 @@ namespace BrasaTecDotNetCheck.Tests
                     Assert.Equal(other <= key, Has(other.ToString().Substring(10) + "Plus"));
                 }
             }
+
+            SetRelease(533320);
+            Assert.True(Has("481") && Has("481Plus"));
 
             SetRelease((int)DotNet45ReleaseKeys.ReleaseKey450 - 1);
             Assert.False(Has("450Plus") || Has("450") || Has("400Plus"));

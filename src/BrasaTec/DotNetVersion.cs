@@ -113,7 +113,7 @@ namespace BrasaTec
             /// Checking the release key, see Get .NET Framework 4.5 from an installer for details:
             /// https://msdn.microsoft.com/en-us/library/hh925568%28v=vs.110%29.aspx
             ///</summary>
-            if (releaseKey >= 533325) return 481; // .NET Framework 4.8.1
+            if (releaseKey >= 533320) return 481; // .NET Framework 4.8.1
             if (releaseKey >= 528040) return 480; // .NET Framework 4.8
             if (releaseKey >= 461808) return 472; // .NET Framework 4.7.2
             if (releaseKey >= 461308) return 471; // .NET Framework 4.7.1

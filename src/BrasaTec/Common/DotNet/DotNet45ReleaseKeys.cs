@@ -22,6 +22,6 @@ namespace BrasaTec.Common.DotNet
 		ReleaseKey471 = 461308,
 		ReleaseKey472 = 461808,
 		ReleaseKey480 = 528040,
-		ReleaseKey481 = 533325
+		ReleaseKey481 = 533320
 	}
 }
