@@ -1,6 +1,5 @@
 using System.Diagnostics;
 using System.IO;
-using System.Threading;
 using BrasaTec;
 using BrasaTec.Common.FileIO;
 using Xunit;
@@ -20,19 +19,23 @@ namespace BrasaTecDotNetCheck.Tests
             string x64 = TestHelpers.CopyAssembly(Path.Combine(root, "x64-msoft-win64-ansi", "download", "bin", "BrasaTec.B.dll"), typeof(FactAttribute));
             string ini = Path.Combine(app, "BrasaTecDotNetCheck.ini");
 
-            var start = new ProcessStartInfo("mono", "BrasaTecDotNetCheck.exe") { WorkingDirectory = app, UseShellExecute = false, RedirectStandardInput = true };
-            using (var process = Process.Start(start)!)
-            {
-                process.StandardInput.Close();
-                Assert.True(process.WaitForExit(60000));
-            }
             string[] sections = { "BrasaTec.A.dll", "i686-msoft-win32-ansi|BrasaTec.B.dll", "x64-msoft-win64-ansi|BrasaTec.B.dll" };
             string[] files = { a, i686, x64 };
-            for (int tries = 0; tries < 600 && IniStatic.IniIsEmptyValue(sections[1], "SHA256", ini) | IniStatic.IniIsEmptyValue(sections[2], "SHA256", ini); tries++)
-                Thread.Sleep(100);
 
-            for (int i = 0; i < sections.Length; i++)
-                Assert.Equal(TestHelpers.Sha256(files[i]), IniStatic.IniReadValue(sections[i], "SHA256", "", ini));
+            // Started in the folder that holds the .exe, and in another; the children have ended
+            // when the run does.
+            foreach (string workingDirectory in new[] { app, root })
+            {
+                File.Delete(ini);
+                var start = new ProcessStartInfo("mono", exe) { WorkingDirectory = workingDirectory, UseShellExecute = false, RedirectStandardInput = true };
+                using (var process = Process.Start(start)!)
+                {
+                    process.StandardInput.Close();
+                    Assert.True(process.WaitForExit(60000));
+                }
+                for (int i = 0; i < sections.Length; i++)
+                    Assert.Equal(TestHelpers.Sha256(files[i]), IniStatic.IniReadValue(sections[i], "SHA256", "", ini));
+            }
         }
     }
 }

@@ -160,17 +160,17 @@ namespace BrasaTec
             }
 
             /// Write datetime information.
-            IniStatic.IniWriteValue<int>("Updated", "year", System.DateTime.Now.Year, iniPath);
-            // Each field reads DateTime.Now again, so a run crossing a second or midnight boundary
-            // can store fields from different moments.
-            IniStatic.IniWriteValue<int>("Updated", "month", System.DateTime.Now.Month, iniPath);
-            IniStatic.IniWriteValue<int>("Updated", "day", System.DateTime.Now.Day, iniPath);
-            IniStatic.IniWriteValue<int>("Updated", "hour", System.DateTime.Now.Hour, iniPath);
-            IniStatic.IniWriteValue<int>("Updated", "minute", System.DateTime.Now.Minute, iniPath);
-            IniStatic.IniWriteValue<int>("Updated", "second", System.DateTime.Now.Second, iniPath);
+            // DateTime.Now is read once, so every field, the timestamp too, is from one moment.
+            System.DateTime now = System.DateTime.Now;
+            IniStatic.IniWriteValue<int>("Updated", "year", now.Year, iniPath);
+            IniStatic.IniWriteValue<int>("Updated", "month", now.Month, iniPath);
+            IniStatic.IniWriteValue<int>("Updated", "day", now.Day, iniPath);
+            IniStatic.IniWriteValue<int>("Updated", "hour", now.Hour, iniPath);
+            IniStatic.IniWriteValue<int>("Updated", "minute", now.Minute, iniPath);
+            IniStatic.IniWriteValue<int>("Updated", "second", now.Second, iniPath);
 
             /// Write date timestamp.
-            IniStatic.IniWriteValue("Updated", "timestamp", System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), iniPath);
+            IniStatic.IniWriteValue("Updated", "timestamp", now.ToString("yyyy-MM-dd HH:mm:ss"), iniPath);
 
             #region Has45PlusSearch
             /// 200
@@ -291,26 +291,24 @@ namespace BrasaTec
                 // local argument list, so the flag isBatch was read from the original args and
                 // this run still pauses.
                 List<string> brasatecArgList1 = new List<string>{"--batch"};
-                // Only file names are passed here; WriteVersionInfo then resolves them against the
-                // current working directory, not dirPath.
-                brasatecArgList1.AddRange(brasatecDlls.Select(serverFile => System.IO.Path.GetFileName(serverFile)).Select(fileName => "--check=" + fileName));
+                // Full paths are passed, so the files are found whatever the working directory.
+                brasatecArgList1.AddRange(brasatecDlls.Select(fileName => "--check=" + fileName));
                 arguments = brasatecArgList1.ToArray();
 
                 /// i686 B.
-                List<string> i686InAfolderDlls = GetBrasaTecDlls(@"..\i686-msoft-win32-ansi\download\bin\");
+                List<string> i686InAfolderDlls = GetBrasaTecDlls(System.IO.Path.Combine(dirPath, @"..\i686-msoft-win32-ansi\download\bin\"));
                 List<string> i686uriArgList = new List<string>{"--batch", "--child"};
                 // Full paths are quoted so paths with spaces survive as one argument; the --check=
                 // handler strips the quotes again.
                 i686uriArgList.AddRange(i686InAfolderDlls.Select(i686File => System.IO.Path.GetFullPath(i686File)).Select(fileName => "--check=\"" + fileName + "\""));
-                // Children are started without waiting, so they may write to their INI file while
-                // this process is still writing to its own.
-                System.Diagnostics.Process.Start(fileExecutable, string.Join(" ", i686uriArgList));
+                // Each child is waited for, so no two processes write to the shared INI file at once.
+                System.Diagnostics.Process.Start(fileExecutable, string.Join(" ", i686uriArgList))?.WaitForExit();
 
                 /// x64 C.
-                List<string> x64InBfolderDlls = GetBrasaTecDlls(@"..\x64-msoft-win64-ansi\download\bin\");
+                List<string> x64InBfolderDlls = GetBrasaTecDlls(System.IO.Path.Combine(dirPath, @"..\x64-msoft-win64-ansi\download\bin\"));
                 List<string> x64uriArgList = new List<string>{"--batch", "--child"};
                 x64uriArgList.AddRange(x64InBfolderDlls.Select(x64File => System.IO.Path.GetFullPath(x64File)).Select(fileName => "--check=\"" + fileName + "\""));
-                System.Diagnostics.Process.Start(fileExecutable, string.Join(" ", x64uriArgList));
+                System.Diagnostics.Process.Start(fileExecutable, string.Join(" ", x64uriArgList))?.WaitForExit();
             }
 
             ///<summary>
