@@ -1,4 +1,6 @@
 using System.IO;
+using System.Linq;
+using System.Text;
 using BrasaTec.Common.FileIO;
 using Xunit;
 
@@ -72,6 +74,10 @@ namespace BrasaTecDotNetCheck.Tests
             Assert.True(IniStatic.UpdateIniSpacing(ini));
             Assert.Equal("[A]\r\n; note\r\n\r\n[B]\r\nz=3\r\n", File.ReadAllText(ini));
             Assert.Equal("[A]\r\n; note\r\n[B]\r\nz=3\r\n", File.ReadAllText(Path.ChangeExtension(ini, "bak1")));
+
+            File.WriteAllText(ini, "[A]\r\nk=\u00e9\r\n[B]\r\n", Encoding.Unicode);
+            Assert.True(IniStatic.UpdateIniSpacing(ini));
+            Assert.Equal(Encoding.Unicode.GetPreamble().Concat(Encoding.Unicode.GetBytes("[A]\r\nk=\u00e9\r\n\r\n[B]\r\n")), File.ReadAllBytes(ini));
         }
     }
 }

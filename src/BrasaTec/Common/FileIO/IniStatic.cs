@@ -224,8 +224,9 @@ namespace BrasaTec.Common.FileIO
 		/// <param name="iniPath">Ini Path.</param>
 		public static void IniUpdateDefaultValue(string section, string key, string defaultValue, string iniPath)
 		{
-			// A present value that is not a default marker is left as it is.
-			if (IniValueIsDefault(IniReadValue(section, key, "<default>", iniPath)))
+			// A present value that is neither empty nor a default marker is left as it is.
+			string value = IniReadValue(section, key, "<default>", iniPath);
+			if (value.Length <= 0 || IniValueIsDefault(value))
 			{
 				IniWriteValue(section, key, defaultValue, iniPath);
 			}
@@ -347,7 +348,17 @@ namespace BrasaTec.Common.FileIO
 					}
 					iniFilePath.CreateFile();
 				}
-				var contents1 = File.ReadAllText(iniFilePath);
+				// The file is read and written back in its own encoding: the one its byte order mark
+				// shows, else the system's ANSI code page that the profile calls use. GetString keeps
+				// a mark as U+FEFF, so GetBytes writes it back only where the file had one.
+				byte[] bytes = File.ReadAllBytes(iniFilePath);
+				Encoding encoding;
+				using (var reader = new StreamReader(new MemoryStream(bytes), Encoding.Default, true))
+				{
+					reader.Peek();
+					encoding = reader.CurrentEncoding;
+				}
+				var contents1 = encoding.GetString(bytes);
 
 				var result1 = contents1;
 				// The three replaces collapse blank lines before a header and then add exactly
@@ -376,7 +387,7 @@ namespace BrasaTec.Common.FileIO
 					//
 					try
 					{
-						File.WriteAllText(iniFilePath, result1);
+						File.WriteAllBytes(iniFilePath, encoding.GetBytes(result1));
 						return true;
 					}
 					catch (Exception)
@@ -427,6 +438,9 @@ namespace BrasaTec.Common.FileIO
 				var kv = currentLine.Split(
 					separator: "=".ToCharArray(),
 					options: StringSplitOptions.RemoveEmptyEntries);
+				// A line made only of '=' has no part at all.
+				if (kv.Length <= 0)
+					continue;
 				var key = kv[0].Trim();
 				IniDeleteValue(section, key, path);
 			} // end of foreach
