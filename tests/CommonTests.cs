@@ -45,6 +45,10 @@ namespace BrasaTecDotNetCheck.Tests
 
             File.WriteAllBytes(file, pe.Take(80).ToArray());
             Assert.Throws<InvalidDataException>(() => new PeInfo(file));
+
+            pe[60] = 10;
+            File.WriteAllBytes(file, pe);
+            Assert.Throws<InvalidDataException>(() => new PeInfo(file));
         }
 
         [Fact]

@@ -152,8 +152,15 @@ namespace BrasaTec.Common.FileIO
 			// 128 the stub is 128 - 64 = 64 bytes.
 			long dosStubLength = GetLong(_dosHeader.EPestar) - _peFileIndex;
 
-			// If EPestar is less than the current index the length is negative and the array
-			// allocation throws.
+			// An EPestar below the current index or past the end of the file is rejected before the
+			// stub array is made, the same way a short read is.
+			if (dosStubLength < 0 || _peFileIndex + dosStubLength > _peFileByte.Length)
+			{
+				throw new InvalidDataException(string.Format(
+					"PE file is truncated or corrupt. PE header offset {0} is outside the file of {1} bytes.",
+					GetLong(_dosHeader.EPestar), _peFileByte.Length));
+			}
+
 			_dosStub = new DosStub(dosStubLength)
 			{
 				FileStarIndex = _peFileIndex
@@ -334,7 +341,7 @@ namespace BrasaTec.Common.FileIO
 			/// <param name="size">Size.</param>
 			public DosStub(long size)
 			{
-				// The size comes from header data, so a large offset makes a large allocation.
+				// The size comes from header data; LoadDosStub keeps it within the file.
 				DosStubData = new byte[size];
 			}
 		}
