@@ -77,6 +77,7 @@ namespace BrasaTecDotNetCheck.Tests
             Assert.Equal(data, IoUtil.NormalizePath(data + Path.DirectorySeparatorChar));
             Assert.Equal(Path.Combine(data, "y.txt"), IoUtil.GetNormalizedChildPath(Path.Combine(dir, "x", "y.txt"), data));
             Assert.Equal(Path.Combine(data, "s", "y.txt"), IoUtil.GetNormalizedChildPath(Path.Combine(data, "s", "y.txt"), data));
+            Assert.Equal(Path.Combine(dir, "y.txt"), IoUtil.GetNormalizedChildPath(Path.Combine(dir, "y.txt"), null));
             Assert.True(IoUtil.IsInDirectory(Path.Combine(data, "s", "f"), data));
             Assert.False(IoUtil.IsInDirectory(data, data) || IoUtil.IsInDirectory(data + "2", data));
             Assert.Equal(Path.Combine(dir, "c"), IoUtil.GetAbsolutePath(Path.Combine("..", "c"), data));

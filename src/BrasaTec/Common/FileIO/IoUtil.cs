@@ -31,8 +31,9 @@ public static class IoUtil
 				.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar); //full
 			// GetFullPath collapses "..", and Path.Combine drops everything before a rooted
 			// segment, so either kind of escape fails the prefix test. For example, base C:\data
-			// with "..\x" gives C:\x, which is rejected.
-			string childPath = Path.GetFullPath(segments.Aggregate(dir, Path.Combine)); //full
+			// with "..\x" gives C:\x, which is rejected. The untrimmed base is combined, so a
+			// drive root such as C:\ stays rooted.
+			string childPath = Path.GetFullPath(segments.Aggregate(Path.GetFullPath(basePath), Path.Combine)); //full
 
 			//the child path must equal the parent or lie beneath it
 			return string.Equals(childPath, dir, StringComparison.OrdinalIgnoreCase) ? childPath :
@@ -686,11 +687,11 @@ public static class IoUtil
 	/// GetFileSize from the file at a given path.
 	/// </summary>
 	/// <param name="path">The path.</param>
-	/// <returns>Returns the file size in bytes, or -1 if the path does not exist.</returns>
+	/// <returns>Returns the file size in bytes, or -1 if the path is not an existing file.</returns>
 	public static long GetFileSize(string path)
 	{
-		// Returns -1 for a path that does not exist.
-		if (!Exists(path))
+		// Returns -1 for a path that does not exist or is a directory.
+		if (!CheckExistsFile(path))
 		{
 			return -1;
 		}
@@ -957,7 +958,7 @@ public static class IoUtil
 		//- remove any trailing dir separators
 		//note: this handles any case, fwd and back slashes and relative paths to the same current working directory
 		var normPath = NormalizePath(filePath);
-		var nrmBasePath = NormalizePath(directoryPath);
+		var nrmBasePath = directoryPath is null ? null : NormalizePath(directoryPath);
 
 		//return the normalized file path if it is contained within the directory
 		if (nrmBasePath is not null && normPath.StartsWith($"{nrmBasePath}{Path.DirectorySeparatorChar}",
@@ -1028,7 +1029,7 @@ public static class IoUtil
 	/// </summary>
 	/// <param name="path">The path to check.</param>
 	/// <returns>True if the path is an absolute UNC path, otherwise false.</returns>
-	public static bool IsAbsoluteUNCPath(string? path) => path is not null && path.Length >= 3 && path.StartsWith(@"\");
+	public static bool IsAbsoluteUNCPath(string? path) => path is not null && path.Length >= 3 && path.StartsWith(@"\\");
 
 	/// <summary>
 	/// Gets the file path in the specified directory based on the current file path.
