@@ -65,11 +65,11 @@ namespace BrasaTec
                 string brasatec = "";
                 // Both tests run on purpose; if a path somehow matched both, the x64 test comes
                 // second and wins.
-                if ( path.Replace('/', '\\').EndsWithI("i686-msoft-win32-ansi\\download\\bin\\" + fileName) )
+                if ( path.Replace('/', '\\').EndsWithI(I686 + "\\download\\bin\\" + fileName) )
                 {
                     brasatec = I686;
                 }
-                if ( path.Replace('/', '\\').EndsWithI("x64-msoft-win64-ansi\\download\\bin\\" + fileName) )
+                if ( path.Replace('/', '\\').EndsWithI(X64 + "\\download\\bin\\" + fileName) )
                 {
                     brasatec = X64;
                 }
@@ -285,30 +285,30 @@ namespace BrasaTec
             if (!isChild && args.Length == 0)
             {
 
-                /// Own directory A.
+                /// Own directory.
                 List<string> brasatecDlls = GetBrasaTecDlls(dirPath);
                 // The own-directory checks run in this process; --batch is added only to this
                 // local argument list, so the flag isBatch was read from the original args and
                 // this run still pauses.
-                List<string> brasatecArgList1 = new List<string>{"--batch"};
+                List<string> ownArgList = new List<string>{"--batch"};
                 // Full paths are passed, so the files are found whatever the working directory.
-                brasatecArgList1.AddRange(brasatecDlls.Select(fileName => "--check=" + fileName));
-                arguments = brasatecArgList1.ToArray();
+                ownArgList.AddRange(brasatecDlls.Select(fileName => "--check=" + fileName));
+                arguments = ownArgList.ToArray();
 
-                /// i686 B.
-                List<string> i686InAfolderDlls = GetBrasaTecDlls(System.IO.Path.Combine(dirPath, @"..\i686-msoft-win32-ansi\download\bin\"));
-                List<string> i686uriArgList = new List<string>{"--batch", "--child"};
+                /// i686.
+                List<string> i686Dlls = GetBrasaTecDlls(System.IO.Path.Combine(dirPath, @"..\" + I686 + @"\download\bin\"));
+                List<string> i686ArgList = new List<string>{"--batch", "--child"};
                 // Full paths are quoted so paths with spaces survive as one argument; the --check=
                 // handler strips the quotes again.
-                i686uriArgList.AddRange(i686InAfolderDlls.Select(i686File => System.IO.Path.GetFullPath(i686File)).Select(fileName => "--check=\"" + fileName + "\""));
+                i686ArgList.AddRange(i686Dlls.Select(i686File => System.IO.Path.GetFullPath(i686File)).Select(fileName => "--check=\"" + fileName + "\""));
                 // Each child is waited for, so no two processes write to the shared INI file at once.
-                System.Diagnostics.Process.Start(fileExecutable, string.Join(" ", i686uriArgList))?.WaitForExit();
+                System.Diagnostics.Process.Start(fileExecutable, string.Join(" ", i686ArgList))?.WaitForExit();
 
-                /// x64 C.
-                List<string> x64InBfolderDlls = GetBrasaTecDlls(System.IO.Path.Combine(dirPath, @"..\x64-msoft-win64-ansi\download\bin\"));
-                List<string> x64uriArgList = new List<string>{"--batch", "--child"};
-                x64uriArgList.AddRange(x64InBfolderDlls.Select(x64File => System.IO.Path.GetFullPath(x64File)).Select(fileName => "--check=\"" + fileName + "\""));
-                System.Diagnostics.Process.Start(fileExecutable, string.Join(" ", x64uriArgList))?.WaitForExit();
+                /// x64.
+                List<string> x64Dlls = GetBrasaTecDlls(System.IO.Path.Combine(dirPath, @"..\" + X64 + @"\download\bin\"));
+                List<string> x64ArgList = new List<string>{"--batch", "--child"};
+                x64ArgList.AddRange(x64Dlls.Select(x64File => System.IO.Path.GetFullPath(x64File)).Select(fileName => "--check=\"" + fileName + "\""));
+                System.Diagnostics.Process.Start(fileExecutable, string.Join(" ", x64ArgList))?.WaitForExit();
             }
 
             ///<summary>
@@ -352,8 +352,8 @@ namespace BrasaTec
             {
                 if (IoUtil.CheckExistsDirectory(dirPath))
                 {
-                    string dirPathA = System.IO.Path.GetFullPath(dirPath);
-                    System.IO.DirectoryInfo directoryInfo = new System.IO.DirectoryInfo(dirPathA);
+                    string fullDirPath = System.IO.Path.GetFullPath(dirPath);
+                    System.IO.DirectoryInfo directoryInfo = new System.IO.DirectoryInfo(fullDirPath);
                     // The pattern is case-insensitive on Windows, and subfolders are not searched.
                     System.IO.FileInfo[] files = directoryInfo.GetFiles("BrasaTec.*.dll", System.IO.SearchOption.TopDirectoryOnly);
                     brasatecList.AddRange(files.Select(fileInfo => fileInfo.FullName));
@@ -363,8 +363,7 @@ namespace BrasaTec
             {
                 System.Console.WriteLine(e);
             }
-            List<string> rBrasatecList = brasatecList;
-            return rBrasatecList;
+            return brasatecList;
         }
 
     }
