@@ -1,3 +1,4 @@
+using BrasaTec.Common.DotNet;
 using Microsoft.Win32;
 using System;
 
@@ -113,17 +114,17 @@ namespace BrasaTec
             /// Checking the release key, see Get .NET Framework 4.5 from an installer for details:
             /// https://msdn.microsoft.com/en-us/library/hh925568%28v=vs.110%29.aspx
             ///</summary>
-            if (releaseKey >= 533320) return 481; // .NET Framework 4.8.1
-            if (releaseKey >= 528040) return 480; // .NET Framework 4.8
-            if (releaseKey >= 461808) return 472; // .NET Framework 4.7.2
-            if (releaseKey >= 461308) return 471; // .NET Framework 4.7.1
-            if (releaseKey >= 460798) return 470; // .NET Framework 4.7
-            if (releaseKey >= 394802) return 462; // .NET Framework 4.6.2
-            if (releaseKey >= 394254) return 461; // .NET Framework 4.6.1
-            if (releaseKey >= 393295) return 460; // .NET Framework 4.6
-            if (releaseKey >= 379893) return 452; // .NET Framework 4.5.2
-            if (releaseKey >= 378675) return 451; // .NET Framework 4.5.1
-            if (releaseKey >= 378389) return 450; // .NET Framework 4.5
+            if (releaseKey >= (int)DotNet45ReleaseKeys.ReleaseKey481) return 481; // .NET Framework 4.8.1
+            if (releaseKey >= (int)DotNet45ReleaseKeys.ReleaseKey480) return 480; // .NET Framework 4.8
+            if (releaseKey >= (int)DotNet45ReleaseKeys.ReleaseKey472) return 472; // .NET Framework 4.7.2
+            if (releaseKey >= (int)DotNet45ReleaseKeys.ReleaseKey471) return 471; // .NET Framework 4.7.1
+            if (releaseKey >= (int)DotNet45ReleaseKeys.ReleaseKey470) return 470; // .NET Framework 4.7
+            if (releaseKey >= (int)DotNet45ReleaseKeys.ReleaseKey462) return 462; // .NET Framework 4.6.2
+            if (releaseKey >= (int)DotNet45ReleaseKeys.ReleaseKey461) return 461; // .NET Framework 4.6.1
+            if (releaseKey >= (int)DotNet45ReleaseKeys.ReleaseKey460) return 460; // .NET Framework 4.6
+            if (releaseKey >= (int)DotNet45ReleaseKeys.ReleaseKey452) return 452; // .NET Framework 4.5.2
+            if (releaseKey >= (int)DotNet45ReleaseKeys.ReleaseKey451) return 451; // .NET Framework 4.5.1
+            if (releaseKey >= (int)DotNet45ReleaseKeys.ReleaseKey450) return 450; // .NET Framework 4.5
             // The thresholds must stay in descending order, because the first match returns.
             return 0;
         }
