@@ -34,17 +34,17 @@ namespace BrasaTec.Common.FileIO
 			string iniPath)
 		{
 			// The buffer is 10240 characters; a longer value is cut to fit by the system call.
-			StringBuilder status = new StringBuilder(STRINGBUILDER_CAPACITY);
+			StringBuilder buffer = new StringBuilder(STRINGBUILDER_CAPACITY);
 
 			PInvokeIni.GetPrivateProfileString(
 				section,
 				key,
 				defaultValue,
-				status, status.Capacity,
+				buffer, buffer.Capacity,
 				iniPath
 			);
 
-			return status.ToString().Trim();
+			return buffer.ToString().Trim();
 		}
 
 		/// <summary>
@@ -194,11 +194,11 @@ namespace BrasaTec.Common.FileIO
 		public static void IniUpdateMinimumValue(string section, string key, string minimumValue, string iniPath)
 		{
 			// A missing key reads as the keyword, so it is written with the minimum value.
-			string value = IniReadValue(section, key, "<default>", iniPath);
+			string value = IniReadValue(section, key, DefaultKeyword, iniPath);
 
-			bool minimumValueIsDefault = IniValueIsDefault(value);
+			bool valueIsDefault = IniValueIsDefault(value);
 
-			if (minimumValueIsDefault)
+			if (valueIsDefault)
 			{
 				IniWriteValue(section, key, minimumValue, iniPath);
 				return;
@@ -225,7 +225,7 @@ namespace BrasaTec.Common.FileIO
 		public static void IniUpdateDefaultValue(string section, string key, string defaultValue, string iniPath)
 		{
 			// A present value that is neither empty nor a default marker is left as it is.
-			string value = IniReadValue(section, key, "<default>", iniPath);
+			string value = IniReadValue(section, key, DefaultKeyword, iniPath);
 			if (value.Length <= 0 || IniValueIsDefault(value))
 			{
 				IniWriteValue(section, key, defaultValue, iniPath);
@@ -245,7 +245,7 @@ namespace BrasaTec.Common.FileIO
 			// A file that cannot be read gives no sections rather than an error.
 			var contentsArray = iniPath.FileContentsAsStrings(true) ?? new string[] { };
 			
-			List<string> arr = new List<string>();
+			List<string> sections = new List<string>();
 			
 			foreach (var contents in contentsArray)
 			{
@@ -272,9 +272,9 @@ namespace BrasaTec.Common.FileIO
 				// Names of only spaces are dropped, but other names are kept untrimmed.
 				if (sectionName.Trim().Length <= 0)
 					continue;
-				arr.Add(sectionName);
+				sections.Add(sectionName);
 			} // end of foreach
-			return arr.ToArray();
+			return sections.ToArray();
 		}
 
 		/// <summary>
@@ -358,17 +358,17 @@ namespace BrasaTec.Common.FileIO
 					reader.Peek();
 					encoding = reader.CurrentEncoding;
 				}
-				var contents1 = encoding.GetString(bytes);
+				var contents = encoding.GetString(bytes);
 
-				var result1 = contents1;
+				var result = contents;
 				// The three replaces collapse blank lines before a header and then add exactly
 				// one: "a\r\n\r\n\r\n[" ends as "a\r\n\r\n[".
-				result1 = result1.Replace("\r\n\r\n[", "\r\n[");
-				result1 = result1.Replace("\r\n[", "\r\n\r\n[");
-				result1 = result1.Replace("\r\n\r\n\r\n[", "\r\n\r\n[");
+				result = result.Replace("\r\n\r\n[", "\r\n[");
+				result = result.Replace("\r\n[", "\r\n\r\n[");
+				result = result.Replace("\r\n\r\n\r\n[", "\r\n\r\n[");
 
 				// Returns true when nothing needs changing, without touching the file.
-				if (contents1.EqualsI(result1))
+				if (contents.EqualsI(result))
 				{
 					return true;
 				}
@@ -380,14 +380,14 @@ namespace BrasaTec.Common.FileIO
 				iniFilePath.CreateBackup();
 				// Up to five tries with 100 ms waits, about half a second in all, before giving up
 				// and returning false.
-				for (int count2 = 0; count2 < 5; count2++)
+				for (int attempt = 0; attempt < 5; attempt++)
 				{
 					//
 					// Only attempt to over-write if the file does not already match our template.
 					//
 					try
 					{
-						File.WriteAllBytes(iniFilePath, encoding.GetBytes(result1));
+						File.WriteAllBytes(iniFilePath, encoding.GetBytes(result));
 						return true;
 					}
 					catch (Exception)
