@@ -658,8 +658,7 @@ public static class IoUtil
 		// Returns null only for a missing file.
 		if (!File.Exists(exepath)) return null;
 
-		FileVersionInfo fvi = FileVersionInfo.GetVersionInfo(exepath);
-		return fvi;
+		return FileVersionInfo.GetVersionInfo(exepath);
 	}
 
 	/// <summary>
@@ -696,8 +695,7 @@ public static class IoUtil
 			return -1;
 		}
 
-		FileInfo file = new(path);
-		return file.Length;
+		return new FileInfo(path).Length;
 	}
 
 	/// <summary>
@@ -748,8 +746,7 @@ public static class IoUtil
 
 		// A root has no parent and gives null. A relative path is resolved against the current
 		// directory first.
-		DirectoryInfo? parent = new DirectoryInfo(path).Parent;
-		return parent?.FullName;
+		return new DirectoryInfo(path).Parent?.FullName;
 	}
 
 	/// <summary>
@@ -1043,9 +1040,7 @@ public static class IoUtil
         {
 			// Only the file name is kept, and the new directory is not checked for containment. On
 			// failure the original path is returned.
-			var fileName = Path.GetFileName(path);
-			var newPath = Path.Combine(newDirectoryPath, fileName);
-			return newPath;
+			return Path.Combine(newDirectoryPath, Path.GetFileName(path));
 		}
 		catch { }
 
