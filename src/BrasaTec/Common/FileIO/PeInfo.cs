@@ -89,7 +89,7 @@ namespace BrasaTec.Common.FileIO
 				case 2:
 					{
 						// Bytes are little-endian: {0x34, 0x12} gives 0x1234 = 4660.
-						result = (UInt32)((((data[1] << 8) | data[0]) & 0xFFFF));
+						result = ((data[1] << 8) | data[0]) & 0xFFFF;
 						break;
 					}
 				case 4:
@@ -110,7 +110,7 @@ namespace BrasaTec.Common.FileIO
 		{
 			_dosHeader = new DosHeader
 				{
-					FileStarIndex = _peFileIndex
+					FileStartIndex = _peFileIndex
 				};
 
 			// Fields are read in declaration order; the sizes add up to 64 bytes, so the index
@@ -127,13 +127,13 @@ namespace BrasaTec.Common.FileIO
 			Loadbyte(ref _dosHeader.ECsum);
 			Loadbyte(ref _dosHeader.EIp);
 			Loadbyte(ref _dosHeader.ECs);
-			Loadbyte(ref _dosHeader.ERva);
-			Loadbyte(ref _dosHeader.EFg);
-			Loadbyte(ref _dosHeader.EBl1);
+			Loadbyte(ref _dosHeader.ELfarlc);
+			Loadbyte(ref _dosHeader.EOvno);
+			Loadbyte(ref _dosHeader.ERes);
 			Loadbyte(ref _dosHeader.EOemid);
 			Loadbyte(ref _dosHeader.EOeminfo);
-			Loadbyte(ref _dosHeader.EBl2);
-			Loadbyte(ref _dosHeader.EPestar);
+			Loadbyte(ref _dosHeader.ERes2);
+			Loadbyte(ref _dosHeader.ELfanew);
 			
 			_dosHeader.FileEndIndex = _peFileIndex;
 		}
@@ -148,22 +148,22 @@ namespace BrasaTec.Common.FileIO
 				return;
 			}
 
-			// The stub runs from the end of the DOS header to the offset in EPestar; with EPestar
+			// The stub runs from the end of the DOS header to the offset in ELfanew; with ELfanew
 			// 128 the stub is 128 - 64 = 64 bytes.
-			long dosStubLength = GetLong(_dosHeader.EPestar) - _peFileIndex;
+			long dosStubLength = GetLong(_dosHeader.ELfanew) - _peFileIndex;
 
-			// An EPestar below the current index or past the end of the file is rejected before the
+			// An ELfanew below the current index or past the end of the file is rejected before the
 			// stub array is made, the same way a short read is.
 			if (dosStubLength < 0 || _peFileIndex + dosStubLength > _peFileByte.Length)
 			{
 				throw new InvalidDataException(string.Format(
 					"PE file is truncated or corrupt. PE header offset {0} is outside the file of {1} bytes.",
-					GetLong(_dosHeader.EPestar), _peFileByte.Length));
+					GetLong(_dosHeader.ELfanew), _peFileByte.Length));
 			}
 
 			_dosStub = new DosStub(dosStubLength)
 			{
-				FileStarIndex = _peFileIndex
+				FileStartIndex = _peFileIndex
 			};
 
 			Loadbyte(ref _dosStub.DosStubData);
@@ -178,10 +178,10 @@ namespace BrasaTec.Common.FileIO
 		{
 			_peHeader = new PeHeader
 			{
-				FileStarIndex = _peFileIndex
+				FileStartIndex = _peFileIndex
 			};
 
-			// Reading starts at the offset EPestar pointed to, because the stub read moved the
+			// Reading starts at the offset ELfanew pointed to, because the stub read moved the
 			// index there.
 			Loadbyte(ref _peHeader.Header);
 			Loadbyte(ref _peHeader.Machine);
@@ -227,9 +227,9 @@ namespace BrasaTec.Common.FileIO
 		internal class DosHeader
 		{
 			/// <summary>
-			/// The file star index.
+			/// The file start index.
 			/// </summary>
-			public long FileStarIndex;
+			public long FileStartIndex;
 			/// <summary>
 			/// The file end index.
 			/// </summary>
@@ -284,17 +284,17 @@ namespace BrasaTec.Common.FileIO
 			/// </summary>
 			public byte[] ECs = new byte[2]; /*Initial (relative) CS value*/
 			/// <summary>
-			/// The E rva.
+			/// The E lfarlc.
 			/// </summary>
-			public byte[] ERva = new byte[2]; /*File address of relocation table*/
+			public byte[] ELfarlc = new byte[2]; /*File address of relocation table*/
 			/// <summary>
-			/// The E fg.
+			/// The E ovno.
 			/// </summary>
-			public byte[] EFg = new byte[2]; /*Overlay number*/
+			public byte[] EOvno = new byte[2]; /*Overlay number*/
 			/// <summary>
-			/// The E b l1.
+			/// The E res.
 			/// </summary>
-			public byte[] EBl1 = new byte[8]; /*Reserved words*/
+			public byte[] ERes = new byte[8]; /*Reserved words*/
 			/// <summary>
 			/// The E oemid.
 			/// </summary>
@@ -304,13 +304,13 @@ namespace BrasaTec.Common.FileIO
 			/// </summary>
 			public byte[] EOeminfo = new byte[2]; /*OEM information; e_oemid specific*/
 			/// <summary>
-			/// The E b l2.
+			/// The E res2.
 			/// </summary>
-			public byte[] EBl2 = new byte[20]; /*Reserved words*/
+			public byte[] ERes2 = new byte[20]; /*Reserved words*/
 			/// <summary>
-			/// The E pestar.
+			/// The E lfanew.
 			/// </summary>
-			public byte[] EPestar = new byte[4]; /*File address of new exe header*/
+			public byte[] ELfanew = new byte[4]; /*File address of new exe header*/
 		}
 
 		#endregion
@@ -327,9 +327,9 @@ namespace BrasaTec.Common.FileIO
 			public byte[] DosStubData;
 
 			/// <summary>
-			/// The file star index.
+			/// The file start index.
 			/// </summary>
-			public long FileStarIndex;
+			public long FileStartIndex;
 			/// <summary>
 			/// The file end index.
 			/// </summary>
@@ -355,9 +355,9 @@ namespace BrasaTec.Common.FileIO
 		internal class PeHeader
 		{
 			/// <summary>
-			/// The file star index.
+			/// The file start index.
 			/// </summary>
-			public long FileStarIndex;
+			public long FileStartIndex;
 			/// <summary>
 			/// The file end index.
 			/// </summary>
