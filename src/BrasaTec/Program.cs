@@ -144,7 +144,7 @@ namespace BrasaTec
             }
 
             ///<summary>Get full path executable (x64/i686/BrasaTecDotNetCheck.exe).</summary>
-            string fileExecutable = System.Windows.Forms.Application.ExecutablePath;
+            string fileExecutable = ApplicationX.ExecutablePath;
 
             ///<summary>Get ../../BrasaTecDotNetCheck/ directory path.</summary>
             string dirPath = IoUtil.GetParentDirectory(fileExecutable); /// Example: x64-msoft-win64-ansi/download/bin/x64/
