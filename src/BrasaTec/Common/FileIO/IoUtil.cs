@@ -27,13 +27,14 @@ public static class IoUtil
 		{
 			// Trailing separators are trimmed so the prefix test can append exactly one. That
 			// separator stops C:\data2 from passing for the base C:\data.
-			string dir = Path.GetFullPath(basePath)
+			string fullBasePath = Path.GetFullPath(basePath);
+			string dir = fullBasePath
 				.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar); //full
 			// GetFullPath collapses "..", and Path.Combine drops everything before a rooted
 			// segment, so either kind of escape fails the prefix test. For example, base C:\data
 			// with "..\x" gives C:\x, which is rejected. The untrimmed base is combined, so a
 			// drive root such as C:\ stays rooted.
-			string childPath = Path.GetFullPath(segments.Aggregate(Path.GetFullPath(basePath), Path.Combine)); //full
+			string childPath = Path.GetFullPath(segments.Aggregate(fullBasePath, Path.Combine)); //full
 
 			//the child path must equal the parent or lie beneath it
 			return string.Equals(childPath, dir, StringComparison.OrdinalIgnoreCase) ? childPath :
